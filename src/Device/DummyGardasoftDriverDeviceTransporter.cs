@@ -4,7 +4,7 @@ using OptoProductModuleApi.Dtos;
 
 namespace ZalvaNex.Device
 {
-	public class DummyGardasoftDriverDeviceTransporter : IGardasoftDriverDeviceTransporter
+	public class DummyGardasoftDriverDeviceTransporter : ITalvedexDriverDeviceTransporter
 	{
 		private bool _connected;
 		public bool Connect(IDevicePort port)
@@ -105,9 +105,9 @@ namespace ZalvaNex.Device
 			return new string[0];
 		}
 
-		public EGardasoftDriverMode ReaDriverMode()
+		public ETalvedexDriverMode ReaDriverMode()
 		{
-			return EGardasoftDriverMode.ContinuousMode;
+			return ETalvedexDriverMode.ContinuousMode;
 		}
 
 		public void SetNoEepromConfiguration(float minimumCurrentValue, float maximumCurrentValue, float minimumFocalPower, float maximumFocalPower)
@@ -123,7 +123,7 @@ namespace ZalvaNex.Device
 		{
 		}
 
-		public void WriteWaveformParameters(EGardasoftDriverMode waveform, int period, int staircase = 0)
+		public void WriteWaveformParameters(ETalvedexDriverMode waveform, int period, int staircase = 0)
 		{
 		}
 

@@ -14,16 +14,16 @@ namespace ZalvaNex.Device
 	/// Passes each call to the transporter chosen at construction and builds the product list from
 	/// the lens serial number.
 	/// </summary>
-	public class GardasoftDriverDeviceController : IGardasoftDriverDeviceController
+	public class GardasoftDriverDeviceController : ITalvedexDriverDeviceController
 	{
-		private readonly IGardasoftDriverDeviceTransporter _transporter;
+		private readonly ITalvedexDriverDeviceTransporter _transporter;
 		private readonly ILensCategorizationService _lensCategorizationService;
 
 		public GardasoftDriverDeviceController(ElectronicProperties electronicsType, bool isEthernetConnection)
 		{
 			// The transporter is fixed for the controller's lifetime; the Ethernet flag only
 			// affects the real transporter.
-			_transporter = !GardasoftDriverSdkConstants.IsDevelopment ? (IGardasoftDriverDeviceTransporter) new GardasoftDeviceTransporter(isEthernetConnection) : new DummyGardasoftDriverDeviceTransporter();
+			_transporter = !TalvedexDriverSdkConstants.IsDevelopment ? (ITalvedexDriverDeviceTransporter) new TalvedexDeviceTransporter(isEthernetConnection) : new DummyGardasoftDriverDeviceTransporter();
 			_lensCategorizationService = new GardasoftLensCategorizationService();
 			ElectronicsType = electronicsType;
 			// Starts empty so ProductTypesList is never null before AssignProducts runs.
@@ -186,7 +186,7 @@ namespace ZalvaNex.Device
 			return _transporter.ReadConfiguration();
 		}
 
-		public EGardasoftDriverMode ReaDriverMode()
+		public ETalvedexDriverMode ReaDriverMode()
 		{
 			return _transporter.ReaDriverMode();
 		}
@@ -212,7 +212,7 @@ namespace ZalvaNex.Device
 		/// <summary>
 		/// A staircase of 0 is the default when the waveform takes no step count.
 		/// </summary>
-		public void WriteWaveformParameters(EGardasoftDriverMode waveform, int period, int staircase = 0)
+		public void WriteWaveformParameters(ETalvedexDriverMode waveform, int period, int staircase = 0)
 		{
 			_transporter.WriteWaveformParameters(waveform, period, staircase);
 		}

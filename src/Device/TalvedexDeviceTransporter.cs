@@ -20,7 +20,7 @@ namespace ZalvaNex.Device
 		{
 			// The transport is fixed at construction; the Ethernet driver also changes how large
 			// memory reads are split.
-			Driver = isEthernetDevice ? (ITalvedexDeviceDriver)new TalvedexEthernetDeviceDriver() : new TalvedexDeviceDriver();
+			Driver = isEthernetDevice ? (ITalvedexDeviceDriver)new TalvedexEthernetDeviceDriver() : new GardasoftDeviceDriver();
 		}
 
 		public string GetLensSerialNumber()

@@ -6,7 +6,7 @@ namespace ZalvaNex.Utils
 	/// Wire commands and Ethernet settings shared by the real transporter; IsDevelopment decides
 	/// whether controllers talk to hardware.
 	/// </summary>
-	public static class GardasoftDriverSdkConstants
+	public static class TalvedexDriverSdkConstants
 	{
 		/// <summary>
 		/// Read once in the controller constructor, so it must be set before any controller is

@@ -39,5 +39,14 @@ namespace ZalvaNex.Tests
 			Assert.Equal(10, controller.ReadMinimumFocalPower());
 			Assert.Equal(20, controller.ReadMaximumFocalPower());
 		}
+
+		[Fact]
+		public void EthernetConnectIsReportedAsConnected()
+		{
+			GardasoftDriverDeviceController controller = CreateDevelopmentController();
+
+			Assert.True(controller.Connect(new OptoProductModuleApi.Device.IpAddressPortPair("127.0.0.1", 30313)));
+			Assert.True(controller.IsConnected());
+		}
 	}
 }

@@ -119,6 +119,14 @@ namespace ZalvaNex.Tests
 		}
 
 		[Fact]
+		public void LensModelIsTheModelNotTheSerialNumber()
+		{
+			string model = _controller.GetLensModel();
+			Assert.Contains(_device.Model, model);
+			Assert.DoesNotContain(DeviceFixture.SerialNumber, model);
+		}
+
+		[Fact]
 		public void ElectronicPropertiesComeFromTheConstructorAndTheFirmwareFromTheDevice()
 		{
 			IProperty[] properties = _controller.GetElectronicProperties();

@@ -152,12 +152,11 @@ namespace ZalvaNex.Device
 		}
 
 		/// <summary>
-		/// Unlike the port overload, this one does not set the connected flag, so IsConnected stays
-		/// false after it.
+		/// Like the port overload, this one sets the connected flag.
 		/// </summary>
 		public bool Connect(IIpAddressPortPair ipPair)
 		{
-			return true;
+			return _connected = true;
 		}
 
 		public string GetLensModel()

@@ -43,8 +43,8 @@ namespace ZalvaNex.Device
 		
 		public string GetLensModel()
 		{
-			// Sends the same command as GetLensSerialNumber but returns the raw reply unparsed.
-			return SendCommand(TalvedexDriverSdkConstants.Commands.GetLensSerialNumber);
+			// Returns the raw reply unparsed.
+			return SendCommand(TalvedexDriverSdkConstants.Commands.GetLensModel);
 		}
 
 		public float ReadActualFocalPower()

@@ -133,9 +133,9 @@ namespace ZalvaNex.Device
 		public IDeviceErrorState[] GetDeviceStatus()
 		{
 			string response = SendCommand(TalvedexDriverSdkConstants.Commands.GetLensConnected);
-			// A null reply, or a '1' or '0' in the third character, is treated as disconnected;
-			// any other reply reports no errors.
-			if (response == null || response.Length >= 3 && (response[2] == '1' || response[2] == '0'))
+			// A null reply, or a '0' in the third character, is treated as disconnected; any other
+			// reply reports no errors.
+			if (response == null || response.Length >= 3 && response[2] == '0')
 			{
 				return new IDeviceErrorState[] { new Errors.DeviceIsDisconnected() };
 			}

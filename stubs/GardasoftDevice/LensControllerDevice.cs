@@ -197,7 +197,7 @@ namespace GardasoftDevice
 			{
 				case "LNSER": return "\"" + SerialNumber + "\"";
 				case "LNMDL": return "\"" + Model + "\"";
-				case "LNCON": return LensConnected ? "2" : "0";
+				case "LNCON": return LensConnected ? "1" : "0";
 				case "LNOUT": return _settings["LP"];
 				case "LNMIN": return _settings["MN"];
 				case "LNMAX": return _settings["MX"];

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -143,6 +144,18 @@ namespace ZalvaNex.Tests
 			Assert.Equal(1.25f, _controller.ReadActualFocalPower());
 			_controller.WriteFocalPowerNoResponseContinuousMode(-0.5f);
 			Assert.Equal(-0.5f, _controller.ReadActualFocalPower());
+
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			try
+			{
+				CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+				_controller.WriteFocalPowerContinuousMode(1.5f);
+				Assert.Equal(1.5f, _controller.ReadActualFocalPower());
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 		}
 
 		[Fact]

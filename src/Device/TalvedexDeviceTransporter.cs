@@ -5,6 +5,7 @@ using OptoProductModuleApi.Device;
 using OptoProductModuleApi.Dtos;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace ZalvaNex.Device
@@ -57,9 +58,9 @@ namespace ZalvaNex.Device
 				// of that value.
 				return -1;
 			}
-			// The reply is the response identifier followed by the number. Convert.ToSingle uses
-			// the current culture, so a decimal point may parse differently on other locales.
-			return Convert.ToSingle(response.Substring(TalvedexDriverSdkConstants.Commands.GetLensActualFocalPower.ResponseCommandIdentifier.Length));
+			// The reply is the response identifier followed by the number, with a decimal point
+			// whatever the current culture.
+			return Convert.ToSingle(response.Substring(TalvedexDriverSdkConstants.Commands.GetLensActualFocalPower.ResponseCommandIdentifier.Length), CultureInfo.InvariantCulture);
 		}
 
 		public float ReadActualAnalogInputVoltage()
@@ -70,7 +71,7 @@ namespace ZalvaNex.Device
 			{
 				return 0;
 			}
-			return Convert.ToSingle(response.Substring(TalvedexDriverSdkConstants.Commands.GetAnalogVoltageValue.ResponseCommandIdentifier.Length));
+			return Convert.ToSingle(response.Substring(TalvedexDriverSdkConstants.Commands.GetAnalogVoltageValue.ResponseCommandIdentifier.Length), CultureInfo.InvariantCulture);
 		}
 
 		public byte[] GetEepromBytes(int index, int length)
@@ -146,7 +147,7 @@ namespace ZalvaNex.Device
 		{
 			CommandType command = new CommandType(
 				commandDescriptionText: TalvedexDriverSdkConstants.Commands.SetLensContinuousModeFocalPower.CommandDescription,
-				sendCommandIdentifier: TalvedexDriverSdkConstants.Commands.SetLensContinuousModeFocalPower.SendCommandIdentifier + focalPower,
+				sendCommandIdentifier: TalvedexDriverSdkConstants.Commands.SetLensContinuousModeFocalPower.SendCommandIdentifier + focalPower.ToString(CultureInfo.InvariantCulture),
 				responseCommandIdentifier: TalvedexDriverSdkConstants.Commands.SetLensContinuousModeFocalPower.ResponseCommandIdentifier);
 
 			// Fire-and-forget: no reply is read, so errors are not seen here.
@@ -160,7 +161,7 @@ namespace ZalvaNex.Device
 			{
 				return 0;
 			}
-			return Convert.ToSingle(response.Substring(TalvedexDriverSdkConstants.Commands.GetLensMinimumFocalPower.ResponseCommandIdentifier.Length));
+			return Convert.ToSingle(response.Substring(TalvedexDriverSdkConstants.Commands.GetLensMinimumFocalPower.ResponseCommandIdentifier.Length), CultureInfo.InvariantCulture);
 		}
 
 		public float ReadMaximumFocalPower()
@@ -170,14 +171,14 @@ namespace ZalvaNex.Device
 			{
 				return 0;
 			}
-			return Convert.ToSingle(response.Substring(TalvedexDriverSdkConstants.Commands.GetLensMaximumFocalPower.ResponseCommandIdentifier.Length));
+			return Convert.ToSingle(response.Substring(TalvedexDriverSdkConstants.Commands.GetLensMaximumFocalPower.ResponseCommandIdentifier.Length), CultureInfo.InvariantCulture);
 		}
 
 		public void WriteFocalPowerContinuousMode(float focalPower)
 		{
 			CommandType command = new CommandType(
 				commandDescriptionText: TalvedexDriverSdkConstants.Commands.SetLensContinuousModeFocalPower.CommandDescription,
-				sendCommandIdentifier: TalvedexDriverSdkConstants.Commands.SetLensContinuousModeFocalPower.SendCommandIdentifier + focalPower,
+				sendCommandIdentifier: TalvedexDriverSdkConstants.Commands.SetLensContinuousModeFocalPower.SendCommandIdentifier + focalPower.ToString(CultureInfo.InvariantCulture),
 				responseCommandIdentifier: TalvedexDriverSdkConstants.Commands.SetLensContinuousModeFocalPower.ResponseCommandIdentifier);
 
 			SendCommand(command);
@@ -188,7 +189,7 @@ namespace ZalvaNex.Device
 			CommandType command = new CommandType(
 				commandDescriptionText: TalvedexDriverSdkConstants.Commands.SetLensSwitchedModeFocalPower.CommandDescription,
 				sendCommandIdentifier: TalvedexDriverSdkConstants.Commands.SetLensSwitchedModeFocalPower.SendCommandIdentifier
-										+ activeFocalPower + "," + idleFocalPower,
+										+ activeFocalPower.ToString(CultureInfo.InvariantCulture) + "," + idleFocalPower.ToString(CultureInfo.InvariantCulture),
 				responseCommandIdentifier: TalvedexDriverSdkConstants.Commands.SetLensSwitchedModeFocalPower.ResponseCommandIdentifier);
 
 			SendCommand(command);
@@ -235,7 +236,7 @@ namespace ZalvaNex.Device
 			string activeFocalPower = response.Substring(response.IndexOf("AF", StringComparison.Ordinal));
 			activeFocalPower = activeFocalPower.Substring(0, activeFocalPower.IndexOfAny(new[] { ',', '\n' }));
 			activeFocalPower = activeFocalPower.Substring(2);
-			return Convert.ToSingle(activeFocalPower);
+			return Convert.ToSingle(activeFocalPower, CultureInfo.InvariantCulture);
 		}
 
 		public float ReadIdleFocalPower()
@@ -250,7 +251,7 @@ namespace ZalvaNex.Device
 			string idleFocalPower = response.Substring(response.IndexOf("IF", StringComparison.Ordinal));
 			idleFocalPower = idleFocalPower.Substring(0, idleFocalPower.IndexOfAny(new[] { ',', '\n' }));
 			idleFocalPower = idleFocalPower.Substring(2);
-			return Convert.ToSingle(idleFocalPower);
+			return Convert.ToSingle(idleFocalPower, CultureInfo.InvariantCulture);
 		}
 
 		public void SaveConfigurationToMemory()
@@ -297,7 +298,7 @@ namespace ZalvaNex.Device
 			CommandType command = new CommandType(
 				commandDescriptionText: TalvedexDriverSdkConstants.Commands.SetNoEepromLensConfiguration.CommandDescription,
 				sendCommandIdentifier: TalvedexDriverSdkConstants.Commands.SetNoEepromLensConfiguration.SendCommandIdentifier
-										+ minimumFocalPower + "," + maximumFocalPower + "," + minimumCurrentValue + "," + maximumCurrentValue,
+										+ minimumFocalPower.ToString(CultureInfo.InvariantCulture) + "," + maximumFocalPower.ToString(CultureInfo.InvariantCulture) + "," + minimumCurrentValue.ToString(CultureInfo.InvariantCulture) + "," + maximumCurrentValue.ToString(CultureInfo.InvariantCulture),
 				responseCommandIdentifier: TalvedexDriverSdkConstants.Commands.SetNoEepromLensConfiguration.ResponseCommandIdentifier);
 
 			SendCommand(command);
@@ -311,7 +312,7 @@ namespace ZalvaNex.Device
 			{
 				return -1;
 			}
-			return Convert.ToSingle(response.Substring(TalvedexDriverSdkConstants.Commands.GetLensTemperature.ResponseCommandIdentifier.Length));
+			return Convert.ToSingle(response.Substring(TalvedexDriverSdkConstants.Commands.GetLensTemperature.ResponseCommandIdentifier.Length), CultureInfo.InvariantCulture);
 		}
 
 		public void WriteWaveformRange(float rangeMaxValue, float rangeMinValue)
@@ -319,7 +320,7 @@ namespace ZalvaNex.Device
 			CommandType command = new CommandType(
 				commandDescriptionText: TalvedexDriverSdkConstants.Commands.SetWaveformRange.CommandDescription,
 				sendCommandIdentifier: TalvedexDriverSdkConstants.Commands.SetWaveformRange.SendCommandIdentifier
-										+ rangeMaxValue + "," + rangeMinValue,
+										+ rangeMaxValue.ToString(CultureInfo.InvariantCulture) + "," + rangeMinValue.ToString(CultureInfo.InvariantCulture),
 				responseCommandIdentifier: TalvedexDriverSdkConstants.Commands.SetWaveformRange.ResponseCommandIdentifier);
 
 			SendCommand(command);
@@ -374,7 +375,7 @@ namespace ZalvaNex.Device
 			CommandType command = new CommandType(
 				commandDescriptionText: TalvedexDriverSdkConstants.Commands.SetProgrammableStepValue.CommandDescription,
 				sendCommandIdentifier: TalvedexDriverSdkConstants.Commands.SetProgrammableStepValue.SendCommandIdentifier
-										+ index + "," + focalPower + "," + time,
+										+ index + "," + focalPower.ToString(CultureInfo.InvariantCulture) + "," + time.ToString(CultureInfo.InvariantCulture),
 				responseCommandIdentifier: TalvedexDriverSdkConstants.Commands.SetProgrammableStepValue.ResponseCommandIdentifier);
 
 			SendCommand(command);
@@ -413,7 +414,7 @@ namespace ZalvaNex.Device
 			CommandType command = new CommandType(
 				commandDescriptionText: TalvedexDriverSdkConstants.Commands.SetAnalogPointValue.CommandDescription,
 				sendCommandIdentifier: TalvedexDriverSdkConstants.Commands.SetAnalogPointValue.SendCommandIdentifier
-										+ index + "," + focalPower + "," + voltage,
+										+ index + "," + focalPower.ToString(CultureInfo.InvariantCulture) + "," + voltage.ToString(CultureInfo.InvariantCulture),
 				responseCommandIdentifier: TalvedexDriverSdkConstants.Commands.SetAnalogPointValue.ResponseCommandIdentifier);
 
 			SendCommand(command);

@@ -3,6 +3,7 @@
 // carriage return or a line feed; every reply ends with "\n\r".
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -178,7 +179,7 @@ namespace GardasoftDevice
 		/// </summary>
 		private string Set(params string[] settings)
 		{
-			if (settings.Where((value, i) => i % 2 == 1).SelectMany(value => value.Split('/')).Any(value => !float.TryParse(value, out _)))
+			if (settings.Where((value, i) => i % 2 == 1).SelectMany(value => value.Split('/')).Any(value => !float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _)))
 			{
 				return Error;
 			}
@@ -201,8 +202,8 @@ namespace GardasoftDevice
 				case "LNOUT": return _settings["LP"];
 				case "LNMIN": return _settings["MN"];
 				case "LNMAX": return _settings["MX"];
-				case "LNTMP": return Temperature.ToString();
-				case "MADV": return AnalogInputVoltage.ToString();
+				case "LNTMP": return Temperature.ToString(CultureInfo.InvariantCulture);
+				case "MADV": return AnalogInputVoltage.ToString(CultureInfo.InvariantCulture);
 				default: throw new FormatException(variable);
 			}
 		}

@@ -57,9 +57,16 @@ namespace ZalvaNex.Tests
 		[Fact]
 		public void EthernetConnectsReconnectsAndDisconnects()
 		{
+			Assert.False(new GardasoftDriverDeviceController(Electronics, true).IsConnected());
 			Assert.True(_controller.IsConnected());
+			int openConnections = _device.OpenConnections;
 			Assert.True(_controller.Reconnect());
 			Assert.True(_controller.IsConnected());
+			for (int i = 0; i < 50 && _device.OpenConnections > openConnections; i++)
+			{
+				Thread.Sleep(20);
+			}
+			Assert.InRange(_device.OpenConnections, 0, openConnections);
 			_controller.Disconnect();
 			Assert.False(_controller.IsConnected());
 		}

@@ -27,6 +27,8 @@ namespace ZalvaNex.Device
 			_ipAddress = ipAddress;
 			try
 			{
+				// Closes the previous connection, or the connect that timed out, before a new one.
+				Disconnect();
 				_client = new TcpClient { ReceiveTimeout = 2000 };
 				// Waits at most 3 s for the connection; a timeout is followed by exactly one extra
 				// attempt, tracked by _reconnectAttempts.
@@ -43,6 +45,7 @@ namespace ZalvaNex.Device
 			catch (Exception exception)
 			{
 				Logger.Error(exception);
+				_reconnectAttempts = 0;
 				// If the TcpClient constructor itself threw, _client may still hold the previous
 				// instance or null.
 				return _client.Connected;
@@ -124,7 +127,7 @@ namespace ZalvaNex.Device
 
 		protected override bool IsConnected()
 		{
-			if (!_client.Connected)
+			if (_client?.Connected != true)
 			{
 				return false;
 			}

@@ -8,6 +8,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace GardasoftDevice
@@ -22,6 +23,7 @@ namespace GardasoftDevice
 		private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, Port);
 		private Dictionary<string, string> _settings = Defaults();
 		private Dictionary<string, string> _saved = Defaults();
+		private int _openConnections;
 
 		public LensControllerDevice(string serialNumber)
 		{
@@ -36,6 +38,10 @@ namespace GardasoftDevice
 		public float Temperature { get; set; } = 31.5f;
 		public float AnalogInputVoltage { get; set; } = 2.5f;
 		public byte[] Eeprom { get; }
+		/// <summary>
+		/// Clients connected now.
+		/// </summary>
+		public int OpenConnections => Volatile.Read(ref _openConnections);
 
 		/// <summary>
 		/// What a power cycle does: the configuration saved by AW comes back.
@@ -80,6 +86,7 @@ namespace GardasoftDevice
 
 		private void Serve(TcpClient client)
 		{
+			Interlocked.Increment(ref _openConnections);
 			try
 			{
 				using (client)
@@ -108,6 +115,10 @@ namespace GardasoftDevice
 			catch (Exception)
 			{
 				// The client went away.
+			}
+			finally
+			{
+				Interlocked.Decrement(ref _openConnections);
 			}
 		}
 

@@ -13,7 +13,7 @@ TalvedexDriverSdkConstants.IsDevelopment = address == "dev";
 bool isEthernet = IPAddress.TryParse(address, out _);
 
 GardasoftDriverDeviceController controller = new GardasoftDriverDeviceController(new ElectronicProperties(new ElectronicType("Lens controller"), "SNAB1234"), isEthernet);
-bool connected = isEthernet ? controller.Connect(new IpAddressPortPair(address, 30313)) : controller.Connect(new DevicePort(address));
+bool connected = isEthernet ? controller.Connect(new IpAddressPortPair(address, TalvedexDriverSdkConstants.EthernetConstants.EthernetPort)) : controller.Connect(new DevicePort(address));
 Console.WriteLine($"Connected to {address}: {connected}");
 if (!connected)
 {

@@ -45,7 +45,7 @@ namespace ZalvaNex.Tests
 		{
 			GardasoftDriverDeviceController controller = CreateDevelopmentController();
 
-			Assert.True(controller.Connect(new OptoProductModuleApi.Device.IpAddressPortPair("127.0.0.1", 30313)));
+			Assert.True(controller.Connect(new OptoProductModuleApi.Device.IpAddressPortPair("127.0.0.1", TalvedexDriverSdkConstants.EthernetConstants.EthernetPort)));
 			Assert.True(controller.IsConnected());
 		}
 	}

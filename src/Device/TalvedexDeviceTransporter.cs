@@ -79,7 +79,7 @@ namespace ZalvaNex.Device
 			// Over Ethernet, reads longer than 40 bytes are split into chunks of at most 40 bytes.
 			// Each chunk comes back through this method with a length of 40 or less, so the split
 			// never recurses further.
-			if (Driver is TalvedexEthernetDeviceDriver && length > 40)
+			if (Driver is TalvedexEthernetDeviceDriver && length > TalvedexDriverSdkConstants.EthernetConstants.MaxBytes)
 			{
 				return GetEthernetEepromBytes(index, length);
 			}
@@ -104,13 +104,13 @@ namespace ZalvaNex.Device
 		private byte[] GetEthernetEepromBytes(int index, int length)
 		{
 			byte[] bytes = new byte[length];
-			for (int i = 0; i < length; i += 40)
+			for (int i = 0; i < length; i += TalvedexDriverSdkConstants.EthernetConstants.MaxBytes)
 			{
 				// Example: length 100 reads chunks of 40, 40 and 20 at offsets 0, 40 and 80.
-				int l = length - i < 40 ? length - i : 40;
+				int chunkLength = length - i < TalvedexDriverSdkConstants.EthernetConstants.MaxBytes ? length - i : TalvedexDriverSdkConstants.EthernetConstants.MaxBytes;
 				// If a chunk read fails it returns an empty array, and Array.Copy then throws
-				// because fewer than l bytes are available.
-				Array.Copy(GetEepromBytes(index + i,l),0,bytes,i,l);
+				// because fewer than chunkLength bytes are available.
+				Array.Copy(GetEepromBytes(index + i,chunkLength),0,bytes,i,chunkLength);
 			}
 			return bytes;
 		}

@@ -4,6 +4,7 @@ using System;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using ZalvaNex.Utils;
 
 namespace ZalvaNex.Device
 {
@@ -29,11 +30,11 @@ namespace ZalvaNex.Device
 			{
 				// Closes the previous connection, or the connect that timed out, before a new one.
 				Disconnect();
-				_client = new TcpClient { ReceiveTimeout = 2000 };
+				_client = new TcpClient { ReceiveTimeout = TalvedexDriverSdkConstants.EthernetConstants.EthernetReadTimeout };
 				// Waits at most 3 s for the connection; a timeout is followed by exactly one extra
 				// attempt, tracked by _reconnectAttempts.
-				_client.ConnectAsync(ipAddress, 30313).Wait(3000);
-				if (!_client.Connected && _reconnectAttempts < 1)
+				_client.ConnectAsync(ipAddress, TalvedexDriverSdkConstants.EthernetConstants.EthernetPort).Wait(TalvedexDriverSdkConstants.EthernetConstants.ConnectionTimeout);
+				if (!_client.Connected && _reconnectAttempts < TalvedexDriverSdkConstants.EthernetConstants.ReconnectAttempts)
 				{
 					_reconnectAttempts++;
 					return Connect(ipAddress);
@@ -112,7 +113,7 @@ namespace ZalvaNex.Device
 			_failures++;
 			// After two consecutive failures the driver stops retrying, which prevents unbounded
 			// recursion with SendCommandWithResponse.
-			if (_failures >= 2)
+			if (_failures >= TalvedexDriverSdkConstants.EthernetConstants.NumberOfRetries)
 			{
 				return null;
 			}

@@ -2,12 +2,12 @@ using OptoProductModuleApi.Device;
 
 namespace ZalvaNex.Device
 {
+	/// <summary>
+	/// Ordinals are the device mode codes (ContinuousMode = 0 through StaircaseWaveContinuous =
+	/// 14). Unknown is only a local fallback, so do not reorder these values.
+	/// </summary>
 	public enum ETalvedexDriverMode
 	{
-		/// <summary>
-		/// Ordinals are the device mode codes (ContinuousMode = 0 through StaircaseWaveContinuous =
-		/// 14). Unknown is only a local fallback, so do not reorder these values.
-		/// </summary>
 		ContinuousMode, SwitchedMode, AnalogMode, SingleShotStepPoints, StepSequenceContinuous,
 		SquareWaveOncePerTrigger, SquareWaveContinuous, TriangleWaveOncePerTrigger, TriangleWaveContinuous,
 		SawtoothWaveOncePerTrigger, SawtoothWaveContinuous, SineWaveOncePerTrigger, SineWaveContinuous,

@@ -107,7 +107,7 @@ namespace ZalvaNex.Device
 			for (int i = 0; i < length; i += TalvedexDriverSdkConstants.EthernetConstants.MaxBytes)
 			{
 				// Example: length 100 reads chunks of 40, 40 and 20 at offsets 0, 40 and 80.
-				int chunkLength = length - i < TalvedexDriverSdkConstants.EthernetConstants.MaxBytes ? length - i : TalvedexDriverSdkConstants.EthernetConstants.MaxBytes;
+				int chunkLength = Math.Min(length - i, TalvedexDriverSdkConstants.EthernetConstants.MaxBytes);
 				// If a chunk read fails it returns an empty array, and Array.Copy then throws
 				// because fewer than chunkLength bytes are available.
 				Array.Copy(GetEepromBytes(index + i,chunkLength),0,bytes,i,chunkLength);
